@@ -1,5 +1,6 @@
 using Presentation_App.Business;
 using Presentation_App.CustomRenderer;
+using Presentation_App.Helpers;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.ApplicationModel;
 
@@ -88,6 +89,8 @@ public partial class PresentationPage : ContentPage
         }
         LastNavigatedTime = DateTime.Now;
         LastNavigatedUrl = e.Url;
+        // A link with ?externalurl= opens that address in the system browser.
+        WebHelper.OpenInExternalBrowserIfNecessary(e.Url);
     }
     
     private void Browser_Navigated(object sender, WebNavigatedEventArgs e)

@@ -249,7 +249,7 @@ namespace Presentation_App
 
             var presentationList = new StackLayout();
             presentationList.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("Presentations"));
-            BindableLayout.SetItemTemplate(presentationList, new DataTemplate(LoadPresentationTemplate));
+            BindableLayout.SetItemTemplate(presentationList, new DataTemplate(CreatePresentationItem));
             scrollContent.Children.Add(presentationList);
 
             var versionGrid = new Grid

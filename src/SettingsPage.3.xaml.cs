@@ -3,18 +3,12 @@ using Microsoft.Maui.Storage;
 using Presentation_App.Business;
 using System.ComponentModel;
 using System;
-using Windows.System;
 using Presentation_App.ViewModel;
 
 namespace Presentation_App;
 
 public partial class SettingsPage : MauiPage, INotifyPropertyChanged
 {
-    public SettingsPage()
-	{
-        InitializeComponent();
-    }
-
     #region Presentation Item Template
 
     /// <summary>
@@ -177,35 +171,5 @@ public partial class SettingsPage : MauiPage, INotifyPropertyChanged
         return null;
     }
 
-    #endregion
-    
-    #region Event Handler
-
-        private async void UpdateClicked(object? sender, EventArgs e)
-        {
-        }
-
-        /// <summary>
-        /// The tap on the label is forwarded so that tapping the text acts like tapping the
-        /// control.
-        /// </summary>
-        private void RadioButtonDefault_Tapped(object? sender, TappedEventArgs e)
-        {
-            RadioButtonDefault_OnTapped(sender); 
-        }
-
-        private void CheckboxPortfolio_Tapped(object? sender, TappedEventArgs e)
-        {            
-            CheckboxPortfolio_OnTapped(sender);
-        }
-        
-        async void OpenClicked(System.Object sender, EventArgs e)
-        {  
-
-        }
-
-        async void BrowseUpdateFileClicked(System.Object sender, EventArgs e)
-        {
-        }
     #endregion
 }

@@ -1,13 +1,15 @@
 using Presentation_App.Business;
+using Presentation_App.Helpers;
+using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
-using Windows.System;
 
 namespace Presentation_App.ViewModel;
         public class PresentationSelectorViewModel: BindableObject    
         { 
             /// <summary>
             /// The plain auto-properties below raise no change notification, so the UI only reads
-            /// their values when the binding context is set.
+            /// their values when the binding context is set. IsMainPresentation and
+            /// ShowInProductPortfolio notify, and have the settings saved when they change.
             /// </summary>
             public event EventHandler? GoIntoPresentation;
             public event EventHandler? OnShowCheckbox;
@@ -15,12 +17,32 @@ namespace Presentation_App.ViewModel;
             public ICommand? OpenCommand { get; set; }
             #region Properties
                 
-                public bool IsMainPresentation { get; set; }
+                private bool isMainPresentation;
+                public bool IsMainPresentation
+                {
+                    get => isMainPresentation;
+                    set {
+                        if (isMainPresentation == value) return;
+                        isMainPresentation = value;
+                        OnPropertyChanged();
+                        ParentModel?.SaveCurrentSettingsDelayed();
+                    }
+                }
                 public bool HasFiles { get; set; }
                 public bool ShowCheckbox { get; set;}
                 public bool ShowRadioButton { get; set;}
 		        public bool ShowLoadButton { get; set;}
-                public bool ShowInProductPortfolio { get; set; }
+                private bool showInProductPortfolio;
+                public bool ShowInProductPortfolio
+                {
+                    get => showInProductPortfolio;
+                    set {
+                        if (showInProductPortfolio == value) return;
+                        showInProductPortfolio = value;
+                        OnPropertyChanged();
+                        ParentModel?.SaveCurrentSettingsDelayed();
+                    }
+                }
                 public bool ShowOpenButton { get; set; } 
                 /// <summary>
                 /// This starts as true, so the update panel shows unless it is cleared before the
@@ -39,5 +61,47 @@ namespace Presentation_App.ViewModel;
                 /// kB)".
                 /// </summary>
                 public string TotalUpdateSize { get; set; } = "0 kB";
+                public string PresentationId { get; set; }
+                public int? Position { get; set; }
+                public List<VersionInfo> Versions { get; set; } = new List<VersionInfo>();
+                public int VersionLoaded { get; set; }
+                public string VersionNameLoaded { get; set; }
+                /// <summary>
+                /// The versions offered above the loaded one.
+                /// </summary>
+                public List<VersionInfo> NewVersions => Versions.Where(i => i.Version > VersionLoaded).ToList();
+                public SettingsPageViewModel ParentModel { get; set; }
+            #endregion
+
+            #region Constructors
+                /// <summary>
+                /// For the rows read from getInfo.json.
+                /// </summary>
+                public PresentationSelectorViewModel()
+                {
+                }
+
+                /// <summary>
+                /// A row of the settings page, from the stored presentation and the stored main id.
+                /// </summary>
+                [SetsRequiredMembers]
+                public PresentationSelectorViewModel(PresentationDataLocal.Presentation presentation, string mainPresentationId)
+                {
+                    PresentationId = presentation.PresentationId;
+                    Name = presentation.Name;
+                    Position = presentation.Position;
+                    ShowInProductPortfolio = presentation.ShowInProductPortfolio;
+                    VersionLoaded = presentation.VersionLoaded;
+                    VersionNameLoaded = presentation.VersionNameLoaded;
+                    Versions = presentation.Versions ?? new List<VersionInfo>();
+
+                    IsMainPresentation = PresentationId == mainPresentationId;
+                    HasFiles = DirectoryManager.HasFiles(PresentationId);
+                    var newVersions = NewVersions;
+                    ShowLoadButton = VersionLoaded == 0 && newVersions.Any();
+                    ShowUpdateButton = VersionLoaded > 0 && newVersions.Any();
+                    ShowOpenButton = ShowRadioButton = ShowCheckbox = HasFiles;
+                    TotalUpdateSize = FileHelper.GetFileSize(newVersions.Sum(i => i.SizeKb));
+                }
             #endregion
         }

@@ -1,4 +1,4 @@
-using Presentation_App.Business.ProgressModel;
+using static Presentation_App.Business.ProgressModel;
 using Presentation_App.Business;
 using System;
 using System.Collections.Generic;

@@ -14,6 +14,11 @@ namespace __XamlGeneratedCode__
 		private const string MediumFont = "HelveticaNeueLTPro-Md";
 		private const string LightFont = "HelveticaNeueLTPro-Lt";
 
+		public __TypeB36ED889CB0BEE76()
+		{
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Read once per style build, so platform-specific values are fixed when the dictionary is
 		/// created.

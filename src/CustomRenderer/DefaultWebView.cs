@@ -1,0 +1,6 @@
+namespace Presentation_App.CustomRenderer
+{
+    public class DefaultWebView : WebView
+    {
+    }
+}
