@@ -1,0 +1,74 @@
+using Presentation_App.Business;
+using Xunit;
+
+namespace Presentation_App.Tests;
+
+public class DownloadTests : AppTests
+{
+    [Fact]
+    public void Download_GetsResourcesFirst_ThenEveryNewerVersion_AndRecordsThem()
+    {
+        using var server = new UpdateServer().With("getInfo.json", Info(("RESOURCES", [1]), ("demo", [1, 2])))
+            .With("RESOURCES-1.zip", Zip("fonts.css", "r1"))
+            .With("demo-1.zip", Zip("html/index.html", "v1"))
+            .With("demo-2.zip", Zip("html/index.html", "v2"));
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name demo", "Download (1.0 MB)")}");
+        WaitUntil(() => Settings.GetVersion("demo") == 2 && !UpdateManager.DownloadIsRunning);
+        Assert.Equal("v2", File.ReadAllText(WebFile("demo", "html", "index.html")));
+        Assert.Equal(1, Settings.GetVersion("RESOURCES"));
+        Assert.Equal(["RESOURCES-1.zip", "demo-1.zip", "demo-2.zip"], server.Requests.Where(r => r.EndsWith(".zip")));
+        Assert.Contains("Open  Name demo", Show());
+    }
+
+    [Fact]
+    public void Download_OfAMissingZip_ShowsADownloadError()
+    {
+        using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1])));
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name demo", "Download")}");
+        WaitUntil(() => UpdateManager.Progress.ShowError);
+        Assert.Contains("Download Error:   Download of file demo-1.zip failed.", Show());
+        Assert.Equal(0, Settings.GetVersion("demo"));
+    }
+
+    [Fact]
+    public void Download_OfAFileThatIsNoZip_ShowsItIsNoValidArchive()
+    {
+        using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1]))).With("demo-1.zip", "<html></html>");
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name demo", "Download")}");
+        WaitUntil(() => UpdateManager.Progress.ShowError);
+        Assert.Contains("The file demo-1.zip is not a valid zip archive.", Show());
+        Assert.Equal(0, Settings.GetVersion("demo"));
+    }
+
+    [Fact]
+    public void Download_OfAPresentationIdThatLeavesItsFolder_IsRefused()
+    {
+        using var server = new UpdateServer().With("getInfo.json", Info(("../outside", [1]))).With("../outside-1.zip", Zip("index.html", "x"));
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name ../outside", "Download")}");
+        WaitUntil(() => UpdateManager.Progress.ShowError);
+        Assert.Contains("The presentation ../outside is not a valid folder name.", Show());
+        Assert.False(Directory.Exists(Path.Combine(Data, "outside")));
+    }
+
+    [Fact]
+    public void ImportingAZip_UnpacksItIntoTheWebFolder_AndRecordsTheVersion()
+    {
+        var zip = Path.Combine(Data, "picked.zip");
+        File.WriteAllBytes(zip, Zip("index.html", "imported"));
+        using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1, 2])));
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name demo", "...")}");
+        Answer(zip);
+        WaitUntil(() => Settings.GetVersion("demo") == 2);
+        Assert.Equal("imported", File.ReadAllText(WebFile("demo", "index.html")));
+    }
+}
