@@ -104,12 +104,19 @@ public abstract class AppTests : IDisposable
     protected static void WaitUntil(Func<bool> condition, int seconds = 30)
     {
         var end = DateTime.Now.AddSeconds(seconds);
-        while (!condition())
+        // The app may be writing what the condition reads: a failed read counts as not yet.
+        while (!Try(condition))
         {
             Assert.True(DateTime.Now < end, "timed out");
             Thread.Sleep(100);
         }
         Ui.WaitIdle();
+    }
+
+    static bool Try(Func<bool> condition)
+    {
+        try { return condition(); }
+        catch (Exception) { return false; }
     }
 
     protected static string WebFile(params string[] path) => Path.Combine([Data, "Web", .. path]);

@@ -22,27 +22,19 @@ public class DownloadTests : AppTests
         Assert.Contains("Open  Name demo", Show());
     }
 
-    [Fact]
-    public void Download_OfAMissingZip_ShowsADownloadError()
+    [Theory]
+    [InlineData(null, "Download of file demo-1.zip failed.")]
+    [InlineData("<html></html>", "The file demo-1.zip is not a valid zip archive.")]
+    public void Download_OfAMissingZip_OrOfAFileThatIsNoZip_ShowsADownloadError(string? zip, string error)
     {
         using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1])));
+        if (zip != null)
+            server.With("demo-1.zip", zip);
         Settings.InfoUrl = server.InfoUrl;
         Start();
         Do($"click {N("Name demo", "Download")}");
         WaitUntil(() => UpdateManager.Progress.ShowError);
-        Assert.Contains("Download Error:   Download of file demo-1.zip failed.", Show());
-        Assert.Equal(0, Settings.GetVersion("demo"));
-    }
-
-    [Fact]
-    public void Download_OfAFileThatIsNoZip_ShowsItIsNoValidArchive()
-    {
-        using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1]))).With("demo-1.zip", "<html></html>");
-        Settings.InfoUrl = server.InfoUrl;
-        Start();
-        Do($"click {N("Name demo", "Download")}");
-        WaitUntil(() => UpdateManager.Progress.ShowError);
-        Assert.Contains("The file demo-1.zip is not a valid zip archive.", Show());
+        Assert.Contains("Download Error:   " + error, Show());
         Assert.Equal(0, Settings.GetVersion("demo"));
     }
 
