@@ -11,8 +11,6 @@ public static class WindowsPlatform
 {
     public static UiThread UiThread { get; private set; } = null!;
 
-    public static string AppDataDirectory { get; private set; } = "";
-
     /// <summary>
     /// The app data folder is $PRESENTATION_APP_DATA when set, else Presentation_App under the
     /// user's local application data; it is created here. Call once, before the app starts.
@@ -20,16 +18,16 @@ public static class WindowsPlatform
     public static void Install(Assembly appAssembly)
     {
         var folder = Environment.GetEnvironmentVariable("PRESENTATION_APP_DATA");
-        AppDataDirectory = Path.GetFullPath(string.IsNullOrWhiteSpace(folder)
+        var appData = Path.GetFullPath(string.IsNullOrWhiteSpace(folder)
             ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Presentation_App")
             : folder);
-        Directory.CreateDirectory(AppDataDirectory);
+        Directory.CreateDirectory(appData);
 
         UiThread = new UiThread();
         DispatcherProvider.SetCurrent(UiThread);
         SetPlatform(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => !UiThread.IsDispatchRequired), (Action<Action>)(action => UiThread.Dispatch(action)));
-        SetPlatform(typeof(FileSystem), "SetCurrent", new AppDataFileSystem(AppDataDirectory));
-        SetPlatform(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(AppDataDirectory, "preferences.json")));
+        SetPlatform(typeof(FileSystem), "SetCurrent", new AppDataFileSystem(appData));
+        SetPlatform(typeof(Preferences), "SetDefault", new FilePreferences(Path.Combine(appData, "preferences.json")));
         SetPlatform(typeof(DeviceInfo), "SetCurrent", new DesktopDeviceInfo());
         SetPlatform(typeof(AppInfo), "SetCurrent", new AssemblyAppInfo(appAssembly));
         SetPlatform(typeof(FilePicker), "SetDefault", new ConsoleFilePicker());
