@@ -79,7 +79,7 @@ public partial class SettingsPage
         // Init Version String
         VersionInfo.Text = "App Version: " + AppInfo.Current.Version.Major.ToString() + "." + AppInfo.Current.Version.Minor.ToString() + "." + AppInfo.Current.Version.Build.ToString();
 
-        VersionInfo.Text = "DIr: " + Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory;
+        VersionInfo.Text += "  DIr: " + Microsoft.Maui.Storage.FileSystem.Current.AppDataDirectory;
 
         UpdateProgressBars();
         Login.UpdateLoginTime();
@@ -201,9 +201,10 @@ public partial class SettingsPage
     {
         UpdateProgressBars();
 
-        if (!UpdateManager.DownloadIsRunning)
+        if (!UpdateManager.DownloadIsRunning && WindowIsShown)
         {
-            // When downloads finish or none are running, the periodic refresh is resumed.
+            // When downloads finish or none are running, the periodic refresh is resumed while the
+            // page is shown.
             StartUpdateTimer();
         }
 
@@ -228,6 +229,7 @@ public partial class SettingsPage
         await Task.Delay(10);
 
         await Navigation.PushAsync(new PresentationPage( updateInfo.PresentationId ));
+        LoadingOverlay.IsVisible = false;
     }
     private async void UpdateClicked(object sender, EventArgs e)
     {
@@ -347,7 +349,7 @@ public partial class SettingsPage
 
         try
         {
-            var streamReader = new StreamReader(result.OpenReadAsync().Result);
+            using var streamReader = new StreamReader(result.OpenReadAsync().Result);
             string jsonData = streamReader.ReadToEnd();
 
             if (ViewModel != null)

@@ -63,7 +63,7 @@ namespace Presentation_App.Business
 
         public static UpdateInfoRes GetUpdateInfo(string address)
         {
-            var client = new WebClient();
+            using var client = new WebClient();
             try
             {
                 var json = client.DownloadString(address);
@@ -113,15 +113,15 @@ namespace Presentation_App.Business
         }
         private static void ScheduleDownload(string url, string name, string presentation, int version, string versionName)
         {
-            if (Progress.FilesToDownload.Any(i => i.Url == url))
-            {
-                return;
-            }
             var up = url.ToUpper();
             if (!up.StartsWith("HTTP://") && !up.StartsWith("HTTPS://"))
             {
                 var serverBase = Settings.InfoUrlWithoutFile;
                 url = serverBase + "/" + url;
+            }
+            if (Progress.FilesToDownload.Any(i => i.Url == url))
+            {
+                return;
             }
             Progress.FilesToDownload.Add(new ProgressModel.DownloadPlan { Url = url, Name = name, Presentation = presentation, Version = version, VersionName = versionName });
         }
@@ -151,7 +151,7 @@ namespace Presentation_App.Business
                 foreach (var plan in filesToDl)
                 {
                     Progress.Presentation = plan.Presentation;
-                    Progress.MainText = plan.Name + ": File " + currentFile + " of " + Progress.FilesToDownload.Count;
+                    Progress.MainText = plan.Name + ": File " + currentFile + " of " + filesToDl.Count;
                     if (!Download(plan).Result)
                     {
                         break;
@@ -168,6 +168,7 @@ namespace Presentation_App.Business
 
         public static ProgressModel Progress { get; set; } = new ProgressModel();
         private static bool Downloading = false;
+        private static Exception DownloadError = null;
 
         private static async Task<bool> Download(ProgressModel.DownloadPlan plan)
         {
@@ -244,7 +245,10 @@ namespace Presentation_App.Business
             {
                 // probably its a html file. just try again, hopefully with success
                 File.Delete(fullZipPath);
-                await DoDownload(plan.Url, filename);
+                if (!await DoDownload(plan.Url, filename))
+                {
+                    return false;
+                }
                 try
                 {
                     ZipFile.ExtractToDirectory(fullZipPath, tempPath);
@@ -295,7 +299,7 @@ namespace Presentation_App.Business
         private static async Task<bool> DoDownload(string url, string filename)
         {
             var folder = FileSystem.AppDataDirectory;
-            var client = new WebClient();
+            using var client = new WebClient();
             var zipFile = Path.Combine(folder, filename);
 
             Progress.SubText = "Step 1 of 3: downloading file";
@@ -311,7 +315,12 @@ namespace Presentation_App.Business
                 }
                 while (Downloading);
                 client.DownloadProgressChanged -= DownloadProgressChanged;
-                client.DownloadDataCompleted -= DownloadFileCompleted;
+                client.DownloadFileCompleted -= DownloadFileCompleted;
+                if (DownloadError != null)
+                {
+                    Progress.SetError("Error while downloading: " + DownloadError.Message);
+                    return false;
+                }
                 return true;
             }
             catch (Exception ex)
@@ -343,6 +352,7 @@ namespace Presentation_App.Business
         }
         private static void DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            DownloadError = e.Error;
             Downloading = false;
         }
 
@@ -386,7 +396,7 @@ namespace Presentation_App.Business
             var folder = FileSystem.AppDataDirectory;
             var fileName=Path.GetFileName(result.FileName);
             var zipFolder = Path.Combine(folder, "Zips", updateInfo.PresentationId, fileName);
-            FileStream output = File.Create(zipFolder);
+            using FileStream output = File.Create(zipFolder);
             long bytesTotalRead = 0L;
             long lTotalLength = new FileInfo(result.FullPath).Length;
 
@@ -406,7 +416,7 @@ namespace Presentation_App.Business
                 output.Close();
             }
             Progress.SubProgressValue = 0;
-            Progress.MainProgressValue = 50;
+            Progress.MainProgressValue = 0.5;
             Progress.SubText = "Step 2 of 3: Unzipping ...";
 
             var lastVersion = updateInfo.Versions.LastOrDefault();

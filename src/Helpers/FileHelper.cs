@@ -74,7 +74,7 @@ namespace Presentation_App.Helpers
             using (StreamReader reader = new StreamReader(fs))
             {
                 while (reader.Peek() >= 0)//reads till end of file, peek returns -1 at end of file
-                    sb.Append(reader.ReadLine());
+                    sb.Append((char)reader.Read());
             }
 
             return sb.ToString();

@@ -23,7 +23,7 @@ public class DownloadTests : AppTests
     }
 
     [Theory]
-    [InlineData(null, "Download of file demo-1.zip failed.")]
+    [InlineData(null, "Error while downloading: The remote server returned an error: (404) Not Found.")]
     [InlineData("<html></html>", "The file demo-1.zip is not a valid zip archive.")]
     public void Download_OfAMissingZip_OrOfAFileThatIsNoZip_ShowsADownloadError(string? zip, string error)
     {
@@ -61,6 +61,16 @@ public class DownloadTests : AppTests
         Do($"click {N("Name demo", "...")}");
         Answer(zip);
         WaitUntil(() => Settings.GetVersion("demo") == 2);
+        Assert.Equal("imported", File.ReadAllText(WebFile("demo", "index.html")));
+
+        // A file that is no zip, with no address to fetch it again from, ends the import with an error.
+        var notAZip = Path.Combine(Data, "picked.html");
+        File.WriteAllText(notAZip, "<html></html>");
+        Do($"click {N("Name demo", "...")}");
+        Answer(notAZip);
+        WaitUntil(() => UpdateManager.Progress.ShowError);
+        WaitUntil(() => !Show().Contains("Update in Progress"), 5);
+        Assert.Contains("Download Error:", Show());
         Assert.Equal("imported", File.ReadAllText(WebFile("demo", "index.html")));
     }
 }

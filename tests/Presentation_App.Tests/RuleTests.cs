@@ -1,4 +1,5 @@
 using Presentation_App.Business;
+using Presentation_App.Helpers;
 using Presentation_App.ViewModel;
 using Xunit;
 
@@ -26,6 +27,14 @@ public class RuleTests : AppTests
         Assert.Equal("index.html", DirectoryManager.GetHtmlFile("demo"));
         WriteFile(WebFile("demo", "html", "index.html"), "html");
         Assert.Equal(Path.Combine("html", "index.html"), DirectoryManager.GetHtmlFile("demo"));
+    }
+
+    [Fact]
+    public void ReadAllText_KeepsTheLineBreaks()
+    {
+        var file = Path.Combine(Data, "two-lines.txt");
+        WriteFile(file, "first\r\nsecond\n");
+        Assert.Equal("first\r\nsecond\n", FileHelper.ReadAllText(file));
     }
 
     [Theory]

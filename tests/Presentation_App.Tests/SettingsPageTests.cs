@@ -109,6 +109,12 @@ public class SettingsPageTests : AppTests
         Assert.IsType<PresentationPage>(Page);
         Assert.Contains("web view: " + WebFile("demo.html"), Show());
         Assert.Contains("url=demo/html/index.html\"", File.ReadAllText(WebFile("demo.html")));
+
+        // Back on the settings page, nothing covers it.
+        Ui.Invoke(() => Page.Navigation.PopAsync());
+        Ui.WaitIdle();
+        Assert.IsType<SettingsPage>(Page);
+        Assert.DoesNotContain("(working)", Show());
     }
 
     [Fact]
