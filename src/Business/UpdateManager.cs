@@ -249,6 +249,7 @@ namespace Presentation_App.Business
                 {
                     return false;
                 }
+                FileHelper.DeleteFilesInFolder(tempPath);
                 try
                 {
                     ZipFile.ExtractToDirectory(fullZipPath, tempPath);

@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using Presentation_App.Business;
 using Xunit;
 
@@ -35,6 +36,27 @@ public class DownloadTests : AppTests
         Do($"click {N("Name demo", "Download")}");
         WaitUntil(() => UpdateManager.Progress.ShowError);
         Assert.Contains("Download Error:   " + error, Show());
+        Assert.Equal(0, Settings.GetVersion("demo"));
+    }
+
+    [Fact]
+    public void Download_OfAZipWhoseLastFileIsDamaged_ShowsADownloadError()
+    {
+        // index.html is unpacked before the damage in app.js is found; the zip is then fetched again.
+        var zip = new MemoryStream();
+        using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            foreach (var name in new[] { "index.html", "app.js" })
+                using (var writer = new StreamWriter(archive.CreateEntry(name).Open()))
+                    writer.Write(name);
+        var bytes = zip.ToArray();
+        var at = bytes.AsSpan().IndexOf("app.js"u8);
+        bytes[at + "app.js".Length + BitConverter.ToUInt16(bytes, at - 2)] = 0xFF; // a deflate block type that does not exist
+        using var server = new UpdateServer().With("getInfo.json", Info(("demo", [1]))).With("demo-1.zip", bytes);
+        Settings.InfoUrl = server.InfoUrl;
+        Start();
+        Do($"click {N("Name demo", "Download")}");
+        WaitUntil(() => UpdateManager.Progress.ShowError);
+        Assert.Contains("Download Error:   The file demo-1.zip is not a valid zip archive.", Show());
         Assert.Equal(0, Settings.GetVersion("demo"));
     }
 
