@@ -1,4 +1,3 @@
-using MauiPage = Microsoft.Maui.Controls.ContentPage;
 using Microsoft.Maui.Storage; 
 using Presentation_App.Business;
 using System.ComponentModel;
@@ -7,7 +6,7 @@ using Presentation_App.ViewModel;
 
 namespace Presentation_App;
 
-public partial class SettingsPage : MauiPage, INotifyPropertyChanged
+public partial class SettingsPage : ContentPage, INotifyPropertyChanged
 {
     #region Presentation Item Template
 

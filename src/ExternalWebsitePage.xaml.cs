@@ -22,12 +22,12 @@ namespace Presentation_App
         /// Only iOS uses the custom view, with its path cleared on the first load; all other
         /// platforms use the default view.
         /// </summary>
-        private void SetBrowserUrl(string page, bool inizial = false)
+        private void SetBrowserUrl(string page, bool initial = false)
         {
             if (Device.RuntimePlatform == Device.iOS)
             {
                 CustomBrowser.IsVisible = true;
-                if (inizial == true)
+                if (initial == true)
                 {
                     CustomBrowser.Path = "";
                     CustomBrowser.Url = page;
