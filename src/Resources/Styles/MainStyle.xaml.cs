@@ -7,14 +7,14 @@ using Microsoft.Maui.Devices;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Layouts;
 
-namespace __XamlGeneratedCode__
+namespace Presentation_App.Resources.Styles
 {
-	public partial class __TypeB36ED889CB0BEE76 : ResourceDictionary
+	public partial class MainStyle : ResourceDictionary
 	{
 		private const string MediumFont = "HelveticaNeueLTPro-Md";
 		private const string LightFont = "HelveticaNeueLTPro-Lt";
 
-		public __TypeB36ED889CB0BEE76()
+		public MainStyle()
 		{
 			InitializeComponent();
 		}
