@@ -24,17 +24,15 @@ namespace Presentation_App.Business
             lock (GetUpdateInfoLocker)
             {
                 var res = new UpdateInfoRes { Success = true, Message = "" };
-                _ = Settings.InfoUrl;
                 try
                 {
                     res.Json = json;
-                    var jsonArray = JsonConvert.DeserializeObject<List<PresentationSelectorViewModel>>(res.Json);
-                    res.Presentations = jsonArray;
+                    res.Presentations = JsonConvert.DeserializeObject<List<PresentationSelectorViewModel>>(res.Json);
                     foreach(var presentationServer in res.Presentations)
                     {
                         if (presentationServer != null)
                         {
-                            var v = Settings.GetVersion(presentationServer.PresentationId);
+                            Settings.GetVersion(presentationServer.PresentationId);
                         }
                     }
 
@@ -67,8 +65,7 @@ namespace Presentation_App.Business
             try
             {
                 var json = client.DownloadString(address);
-                var data = GetUpdateInfoInner(json);
-                return data;
+                return GetUpdateInfoInner(json);
             }
             catch (WebException)
             {
@@ -90,11 +87,11 @@ namespace Presentation_App.Business
             {
                 return;
             }
-            foreach (var versions in updates)
+            foreach (var update in updates)
             {
-                foreach (var newVersion in versions.NewVersions.OrderBy(i => i.Version).ToList())
+                foreach (var newVersion in update.NewVersions.OrderBy(i => i.Version).ToList())
                 {
-                    ScheduleDownload(newVersion.Url, versions.Name, versions.PresentationId, newVersion.Version, newVersion.VersionName);
+                    ScheduleDownload(newVersion.Url, update.Name, update.PresentationId, newVersion.Version, newVersion.VersionName);
                 }
             }
             EnsureDownloadThread();
@@ -116,8 +113,7 @@ namespace Presentation_App.Business
             var up = url.ToUpper();
             if (!up.StartsWith("HTTP://") && !up.StartsWith("HTTPS://"))
             {
-                var serverBase = Settings.InfoUrlWithoutFile;
-                url = serverBase + "/" + url;
+                url = Settings.InfoUrlWithoutFile + "/" + url;
             }
             if (Progress.FilesToDownload.Any(i => i.Url == url))
             {
@@ -336,18 +332,17 @@ namespace Presentation_App.Business
         }
         private static void DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            var currList = Progress.FilesToDownload.Count();
-            if (currList <= 0)
+            var fileCount = Progress.FilesToDownload.Count();
+            if (fileCount <= 0)
             {
                 Progress.MainProgressValue = 0;
                 Progress.SubProgressValue = 0;
                 return;
             }
-            var subpart = ((double)e.ProgressPercentage / 100);
-            Progress.SubProgressValue = subpart;
-            var mainpart = ((double)Progress.FilesToDownload.Where(i => i.Completed).Count() / (double)Progress.FilesToDownload.Count());
+            Progress.SubProgressValue = (double)e.ProgressPercentage / 100;
+            var mainpart = (double)Progress.FilesToDownload.Where(i => i.Completed).Count() / Progress.FilesToDownload.Count();
 
-            var fakeOnePart = 1.0 / currList * e.ProgressPercentage / 100;
+            var fakeOnePart = 1.0 / fileCount * e.ProgressPercentage / 100;
             mainpart += fakeOnePart;
             Progress.MainProgressValue = mainpart;
         }
@@ -396,8 +391,8 @@ namespace Presentation_App.Business
             Progress.FilesToDownload.Add(plan);
             var folder = FileSystem.AppDataDirectory;
             var fileName=Path.GetFileName(result.FileName);
-            var zipFolder = Path.Combine(folder, "Zips", updateInfo.PresentationId, fileName);
-            using FileStream output = File.Create(zipFolder);
+            var zipFile = Path.Combine(folder, "Zips", updateInfo.PresentationId, fileName);
+            using FileStream output = File.Create(zipFile);
             long bytesTotalRead = 0L;
             long lTotalLength = new FileInfo(result.FullPath).Length;
 
@@ -410,7 +405,7 @@ namespace Presentation_App.Business
                 {
                     await output.WriteAsync(buffer, 0, bytesRead).ConfigureAwait(false);
                     bytesTotalRead += bytesRead;
-                    float progressPercentage = (float)bytesTotalRead / (float)lTotalLength;
+                    float progressPercentage = (float)bytesTotalRead / lTotalLength;
                     Progress.SubProgressValue = progressPercentage;
                     Progress.MainProgressValue = progressPercentage / 2f;
                 }
@@ -425,7 +420,7 @@ namespace Presentation_App.Business
             {
                 plan.Version = lastVersion.Version;
             }
-            await UnpackZip(plan, zipFolder);
+            await UnpackZip(plan, zipFile);
             
             Progress.FilesToDownload.Clear();
             Downloading = false;
