@@ -17,8 +17,7 @@ public partial class PresentationPage : ContentPage
 
     public PresentationPage()
     {
-        var currentPresentation = Settings.CurrentPresentation;
-        InitPresentationPage(currentPresentation);
+        InitPresentationPage(Settings.CurrentPresentation);
     }
     
     public PresentationPage(string presentationId)
@@ -95,7 +94,6 @@ public partial class PresentationPage : ContentPage
     
     private void Browser_Navigated(object sender, WebNavigatedEventArgs e)
     {
-        var url = e.Url;
     }
     
     private void HiddenSettingsButton_Pressed(object sender, EventArgs e)

@@ -8,7 +8,7 @@ namespace Presentation_App.Converters
         {
             // The value must be a string in a form ColorTypeConverter accepts, such as a color
             // name or hex code; anything else throws.
-            return (Color)(new ColorTypeConverter()).ConvertFromInvariantString((string)value);
+            return new ColorTypeConverter().ConvertFromInvariantString((string)value);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

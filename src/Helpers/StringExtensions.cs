@@ -104,8 +104,7 @@ namespace Presentation_App.Helpers
         {
             try
             {
-                int temp = Convert.ToInt32(str);
-                return temp.ToString() ?? "";
+                return Convert.ToInt32(str).ToString() ?? "";
             }
             catch (Exception)
             {

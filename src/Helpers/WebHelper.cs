@@ -16,8 +16,7 @@ namespace Presentation_App.Helpers
         {
             var uri = new Uri(url);
             var queryParams = System.Web.HttpUtility.ParseQueryString(uri.Query);
-            string externalUrl = queryParams.Get("externalurl");
-            return externalUrl;
+            return queryParams.Get("externalurl");
         }
         /// <summary>
         /// Does nothing unless the url carries an externalurl parameter.

@@ -228,8 +228,6 @@ namespace Presentation_App.ViewModel
 
             LastUpdateInfo = updateInfo;
             UpdateRunning = false;
-
-            UpdateRunning = false;
         }
 
 
@@ -284,10 +282,10 @@ namespace Presentation_App.ViewModel
             // Only presentations marked for the portfolio are listed. Ids a and b give const
             // gProductPortfolioPresentations = ["a","b"]; and no marked entry gives an empty
             // array.
-            var presetationToShow = presentations.Where(i => i.ShowInProductPortfolio).Select(i => "\"" + i.PresentationId + "\"").ToList();
+            var presentationsToShow = presentations.Where(i => i.ShowInProductPortfolio).Select(i => "\"" + i.PresentationId + "\"").ToList();
 
             string settingsFileContent = "const gProductPortfolioPresentations = [";
-            settingsFileContent += (string.Join(",", presetationToShow));
+            settingsFileContent += (string.Join(",", presentationsToShow));
             settingsFileContent += "];";
 
             // Write failures are ignored by FileHelper.WriteAllText, so an older settings.js may
