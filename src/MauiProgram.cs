@@ -41,8 +41,7 @@ public static class MauiProgram
 
         Environment.SetEnvironmentVariable("WEBVIEW2_USER_DATA_FOLDER", localFolder);
 
-        var windowDP = new WindowDP();
-        windowDP.InitFullscreenMode(builder);
+        new WindowDP().InitFullscreenMode(builder);
 
         return builder.Build();
     }

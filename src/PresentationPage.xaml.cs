@@ -86,7 +86,7 @@ public partial class PresentationPage : ContentPage
                 return;
             }
         }
-        LastNavigatedTime = DateTime.Now;
+        LastNavigatedTime = now;
         LastNavigatedUrl = e.Url;
         // A link with ?externalurl= opens that address in the system browser.
         WebHelper.OpenInExternalBrowserIfNecessary(e.Url);

@@ -389,7 +389,7 @@ public partial class SettingsPage
             return;
 
         // Each tap flips whether the presentation appears in the product portfolio.
-        info.ShowInProductPortfolio = info.ShowInProductPortfolio ? false : true;
+        info.ShowInProductPortfolio = !info.ShowInProductPortfolio;
     }
     #endregion
 }

@@ -340,10 +340,10 @@ namespace Presentation_App.Business
                 return;
             }
             Progress.SubProgressValue = (double)e.ProgressPercentage / 100;
-            var mainpart = (double)Progress.FilesToDownload.Where(i => i.Completed).Count() / Progress.FilesToDownload.Count();
+            var mainpart = (double)Progress.FilesToDownload.Where(i => i.Completed).Count() / fileCount;
 
-            var fakeOnePart = 1.0 / fileCount * e.ProgressPercentage / 100;
-            mainpart += fakeOnePart;
+            var currentFilePart = 1.0 / fileCount * e.ProgressPercentage / 100;
+            mainpart += currentFilePart;
             Progress.MainProgressValue = mainpart;
         }
         private static void DownloadFileCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
